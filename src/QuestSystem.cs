@@ -53,18 +53,18 @@ public class QuestSystem : MonoBehaviour {
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_SmallChanges", QuestEngine.GetQuestLangNames("Small changes", "Маленькие изменения"), 45, "Quest_Progression", 3));
         _Parts.Add(new QuestPart(3, QuestEngine.SetNames(new string[] { "stone" }), QuestEngine.SetIds(new int[] { 300 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[] { "blackstone" }), QuestEngine.SetIds(new int[] { 100 })));
-        _Parts.Add(new QuestPart(3, QuestEngine.SetNames(new string[] { "silver" }), QuestEngine.SetIds(new int[] { 30 })));
+        _Parts.Add(new QuestPart(3, QuestEngine.SetNames(new string[] { "silverore" }), QuestEngine.SetIds(new int[] { 30 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_CanMore", QuestEngine.GetQuestLangNames("Can more?", "Больше?"), 40, "Quest_SmallChanges", 2));
         _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "9", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "diamond" }), QuestEngine.SetIds(new int[]{ 1 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "ruby" }), QuestEngine.SetIds(new int[]{ 3 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "coal" }), QuestEngine.SetIds(new int[]{ 100 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_SomethingBigger", QuestEngine.GetQuestLangNames("Something bigger", "Что-то большее"), 50, "Quest_SmallChanges", 3));
-        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "10", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
+        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "9", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "diamond", "sapphire", "ruby" }), QuestEngine.SetIds(new int[]{ 5, 25, 10 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "stone", "dirt" }), QuestEngine.SetIds(new int[]{ 2500, 250 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_RocketSite", QuestEngine.GetQuestLangNames("Rocket site", "Ракетная площадка"), 75, "Quest_Compressing", 4));
-        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "10", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
+        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "9", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "diamond", "sapphire", "ruby" }), QuestEngine.SetIds(new int[]{ 5, 25, 10 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "stone", "dirt" }), QuestEngine.SetIds(new int[]{ 2500, 250 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "coal", "uran" }), QuestEngine.SetIds(new int[]{ 200, 50 })));
@@ -74,7 +74,7 @@ public class QuestSystem : MonoBehaviour {
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "stone" }), QuestEngine.SetIds(new int[]{ 5000 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "uran", "ruby" }), QuestEngine.SetIds(new int[]{ 50, 25 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_TheRocket", QuestEngine.GetQuestLangNames("The rocket", "Ракета"), 250, "Quest_RocketFuel", 15));
-        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "10", "1" }), QuestEngine.SetIds(new int[2]))); //Levels
+        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "9", "1" }), QuestEngine.SetIds(new int[2]))); //Levels
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "uran", "coal", "glowcrystal", "ruby" }), QuestEngine.SetIds(new int[]{ 200, 1000, 500, 100 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "diamond" }), QuestEngine.SetIds(new int[]{ 50 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_TheEnd", QuestEngine.GetQuestLangNames("The end", "Конец"), 500, "Quest_TheRocket", 25));
@@ -97,7 +97,7 @@ public class QuestSystem : MonoBehaviour {
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_TheLight", QuestEngine.GetQuestLangNames("Let there be light!", "Да будет свет!"), 70, "", 3));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "glowcrystal" }), QuestEngine.SetIds(new int[]{ 50 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_MoreLight", QuestEngine.GetQuestLangNames("Let there be light!", "Да будет свет!"), 100, "Quest_TheLight", 5));
-        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "10", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
+        _Parts.Add(new QuestPart(1, QuestEngine.SetNames(new string[] { "9", "0" }), QuestEngine.SetIds(new int[2]))); //Levels
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "diamond", "uran", "glowcrystal" }), QuestEngine.SetIds(new int[]{ 10, 25, 250 })));
         _Parts.Add(new QuestPart(0, QuestEngine.SetNames(new string[]{ "stone" }), QuestEngine.SetIds(new int[]{ 500 })));
         Quests.Add(QuestEngine.AddTheQuest(_Parts, "Quest_NuclearReactor", QuestEngine.GetQuestLangNames("Nuclear reactor", "Ядерный реактор"), 150, "Quest_Mining", 5));

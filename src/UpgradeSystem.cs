@@ -112,7 +112,7 @@ public class UpgradeSystem : MonoBehaviour
         GetComponent<TransferSystem>().transferbonusrange = GetTotalBuff("transferrange");
         GetComponent<TransferSystem>().transferbonusspeed = GetTotalBuff("transferspeed");
         GetComponent<PlayerForce>().genregenbuff = GetTotalBuff("transferregen");
-        GetComponent<PlayerForce>().regenbuff = GetTotalBuff("shipenergyregen");
+        GetComponent<PlayerForce>().regenbuff = GetTotalBuff("shipenergyregen") + GetTotalBuff("passiveregen");
         // The totals are set from the base values plus the buff, never added on top, so the bonus
         // does not stack on each refresh.
         GetComponent<PlayerForce>().total_maxenergy = GetComponent<PlayerForce>().maxenergy + (GetTotalBuff("shipenergy"));
