@@ -109,7 +109,8 @@ public class Host
             case "quit": Application.Quit(); Quit(); break;
             default: throw new ArgumentException("unknown command " + verb);
         }
-        if (Engine.QuitRequested) Quit();
+        // A click is handled within a frame, so what it destroys is gone at the frame's end.
+        if (verb != "frames" && verb != "seconds" && verb != "screen") Frames(1);
     }
 
     void Hold(string name, bool down)

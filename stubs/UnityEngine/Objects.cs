@@ -78,7 +78,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && (!f.IsPublic || f.IsNotSerialized)) continue;
+                    if (!engineType && (!f.IsPublic || (f.Attributes & FieldAttributes.NotSerialized) != 0)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
