@@ -110,12 +110,14 @@ public class Host
             default: throw new ArgumentException("unknown command " + verb);
         }
         // A click is handled within a frame, so what it destroys is gone at the frame's end.
-        if (verb != "frames" && verb != "seconds" && verb != "screen") Frames(1);
+        if (verb != "frames" && verb != "seconds" && verb != "screen" && !IsKey(arg)) Frames(1);
     }
+
+    static bool IsKey(string name) => name.Length == 1 && "WASD".Contains(char.ToUpperInvariant(name[0]));
 
     void Hold(string name, bool down)
     {
-        if (name.Length == 1 && "WASD".Contains(char.ToUpperInvariant(name[0])))
+        if (IsKey(name))
             Engine.HoldKey((KeyCode)Enum.Parse(typeof(KeyCode), name.ToUpperInvariant()), down);
         else Button(name, down);
     }

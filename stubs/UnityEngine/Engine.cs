@@ -77,7 +77,7 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (co.wait > 0f) co.wait -= Time.deltaTime;
-                if (co.wait <= 0f) Step(co);
+                if (co.wait <= 1e-5f) Step(co);
             }
             coroutines.RemoveAll(co => co.done);
             Physics2D.Contacts();

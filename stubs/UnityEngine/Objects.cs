@@ -67,8 +67,8 @@ namespace UnityEngine
             return copy;
         }
 
-        // Engine types copy all their state; game scripts copy what Unity serializes: public
-        // fields that are not NonSerialized. Lists and arrays are copied, and references into the
+        // Engine types copy all their state but their identity (read-only fields); game scripts copy
+        // what Unity serializes: public fields that are not NonSerialized. Lists and arrays are copied, and references into the
         // copied hierarchy point at the copy.
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
@@ -78,7 +78,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && (!f.IsPublic || (f.Attributes & FieldAttributes.NotSerialized) != 0)) continue;
+                    if (f.IsInitOnly || !engineType && (!f.IsPublic || (f.Attributes & FieldAttributes.NotSerialized) != 0)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
