@@ -21,7 +21,7 @@ public static class Program
             try { host.Run(line); }
             catch (ArgumentException e) { Console.WriteLine("! " + e.Message); }
         }
-        host.Quit();
+        host.Run("quit");
         return 0;
     }
 }

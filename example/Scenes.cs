@@ -95,7 +95,7 @@ public static class Scenes
         GameObject root = Child(null, "TheMainMenu");
         TheMain main = root.AddComponent<TheMain>();
         GameObject pause = Child(root, "PauseMenu");
-        Label(pause, "Title", "Deep miner", "Глубинный шахтёр");
+        Label(pause, "Title", "Main menu", "Главное меню");
         Button(host, pause, "Play", "Play", "Играть", main.Play);
         Button(host, pause, "Continue", "Continue", "Продолжить", main.CloseMenu);
         Button(host, pause, "Options", "Options", "Настройки", main.OpenOptions);

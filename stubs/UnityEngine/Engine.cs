@@ -153,6 +153,7 @@ namespace UnityEngine
             if (c.awake || !c.alive) return;
             c.awake = true;
             Call(c, "Awake");
+            Call(c, "OnApplicationPause", false);
         }
 
         internal static void StopCoroutines(GameObject go)

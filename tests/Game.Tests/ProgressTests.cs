@@ -253,6 +253,12 @@ public class ProgressTests : TestGame
         Game.Run("buy Drill core");
         Assert.Equal(70, Get<Inventory>().orbs);
         Assert.Equal(0.575f, Get<PlayerMove>().MyDrill.GetComponent<DrillMover>().addbonusdmg, 3);
+
+        // "Quantum-energy generator" costs donate orbs only; its passive regen reaches the ship.
+        Get<Inventory>().adddonateorb(50);
+        Game.Run("buy Quantum-energy generator");
+        Assert.Equal(3f, Get<PlayerForce>().regenbuff, 3);
+        Assert.Equal(115f, Get<PlayerForce>().total_maxenergy, 3);
     }
 
     [Fact]
