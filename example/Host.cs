@@ -99,6 +99,7 @@ public class Host
                 break;
             case "slider":
                 int cut = arg.LastIndexOf(' ');
+                if (cut < 0) throw new ArgumentException("slider takes a name and a value");
                 string name = arg.Substring(0, cut);
                 var found = sliders.FirstOrDefault(s => s.slider && s.slider.name == name && s.slider.activeInHierarchy);
                 if (found.changed == null) throw new ArgumentException("no slider on the screen named " + name);

@@ -19,7 +19,7 @@ public static class Program
         {
             if (line.Trim().Length > 0 && !line.TrimStart().StartsWith("#")) Console.WriteLine("> " + line.Trim());
             try { host.Run(line); }
-            catch (ArgumentException e) { Console.WriteLine("! " + e.Message); }
+            catch (Exception e) when (e is ArgumentException || e is FormatException) { Console.WriteLine("! " + e.Message); }
         }
         host.Run("quit");
         return 0;
