@@ -11,11 +11,12 @@ public class RocketSkill
     public float Rocket_Speed = 3f;
     public float Rocket_DmgMult = 1f;
     public float Rocket_MagnetUsage = 2f;
-    [System.NonSerialized] public float T_Rocket_LaunchCost = 10f;
-    [System.NonSerialized] public float T_Rocket_PerSecUsage = 2f;
-    [System.NonSerialized] public float T_Rocket_Speed = 3f;
-    [System.NonSerialized] public float T_Rocket_DmgMult = 1f;
-    [System.NonSerialized] public float Magnet_PerSecUsage = 2f;
+    // Totals, set by Skills.UpdateUpgrades from the values above and the buffs.
+    [System.NonSerialized] public float T_Rocket_LaunchCost;
+    [System.NonSerialized] public float T_Rocket_PerSecUsage;
+    [System.NonSerialized] public float T_Rocket_Speed;
+    [System.NonSerialized] public float T_Rocket_DmgMult;
+    [System.NonSerialized] public float Magnet_PerSecUsage;
 }
 
 /// <summary>

@@ -262,8 +262,10 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
-        Vector3 lossyScale => _parent == null ? localScale : Scale(_parent.lossyScale, localScale);
+        internal Vector3 lossyScale => _parent == null ? localScale : Scale(_parent.lossyScale, localScale);
         static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        // Divides by a scale; a zero side gives zero.
+        static Vector3 Unscale(Vector3 v, Vector3 s) => new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         static Vector3 Turn(Vector3 v, float degrees)
         {
             double r = degrees * Math.PI / 180.0, c = Math.Cos(r), s = Math.Sin(r);
@@ -277,8 +279,7 @@ namespace UnityEngine
             set
             {
                 if (_parent == null) { localPosition = value; return; }
-                Vector3 d = Turn(value - _parent.position, -_parent.eulerAngles.z), s = _parent.lossyScale;
-                localPosition = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
+                localPosition = Unscale(Turn(value - _parent.position, -_parent.eulerAngles.z), _parent.lossyScale);
             }
         }
 
@@ -295,8 +296,6 @@ namespace UnityEngine
             localEuler = from.localEuler;
         }
 
-        internal Vector3 worldScale => lossyScale;
-
         public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -308,8 +307,7 @@ namespace UnityEngine
             if (!worldPositionStays) return;
             position = pos;
             eulerAngles = euler;
-            Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-            localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
+            localScale = Unscale(scale, p == null ? Vector3.one : p.lossyScale);
         }
 
         /// <summary>A child by name, or by a path of names split by '/'; inactive children too.</summary>

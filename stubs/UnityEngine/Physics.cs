@@ -19,7 +19,7 @@ namespace UnityEngine
 
         internal override void Bounds(out Vector2 min, out Vector2 max)
         {
-            Vector3 s = transform.worldScale;
+            Vector3 s = transform.lossyScale;
             float w = Math.Abs(size.x * s.x), h = Math.Abs(size.y * s.y);
             if (Math.Abs(Math.Sin(transform.eulerAngles.z * Math.PI / 180.0)) > 0.7) { float t = w; w = h; h = t; }
             Vector2 c = transform.position;
