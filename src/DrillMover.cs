@@ -106,7 +106,7 @@ public class DrillMover : MonoBehaviour
     {
         if(DrillRocket.activeSelf &&  theEnergy.energy>theSkills.ThrowRocket.T_Rocket_PerSecUsage)
         {
-            theEnergy.UseEnergy(theSkills.ThrowRocket.Magnet_PerSecUsage*Time.deltaTime,true);
+            theEnergy.UseEnergy(theSkills.ThrowRocket.T_Rocket_PerSecUsage*Time.deltaTime,true);
             RaycastHit2D hit = Physics2D.Linecast(transform.position, transform.position+(this.offset/10f), Player.GetComponent<PlayerMove>().BlockLayer);
             if(!hit)
             transform.position+=this.offset*Time.deltaTime*theSkills.ThrowRocket.T_Rocket_Speed;

@@ -109,6 +109,7 @@ public class Inventory : MonoBehaviour
             item_name.Add(itemname);
             item_count.Add(count);
         }
+        CalcCount();
 
         // Crystal parts finish or research the current level and give a random reward of 25 to 74
         // orbs (the upper bound of the int Range is excluded).

@@ -120,9 +120,7 @@ public class PlayerForce : MonoBehaviour
 
         UIEnergyFillImage.GetComponent<Image>().fillAmount = energy / total_maxenergy;
 
-        // Regen starts once this timer reaches backtoregencounter. In the other branch it is added
-        // twice per frame, so the pause runs about twice as fast.
-        regencounter += Time.deltaTime;
+        // Regen starts once this timer reaches backtoregencounter; it counts in the other branch.
         if (regencounter >= backtoregencounter)
         {
             float res = (energyregenrate + regenbuff);

@@ -93,8 +93,8 @@ public class PlayerMove : MonoBehaviour
             _nextpos = Vector2.Lerp(_pos, targetmove, Time.deltaTime * 1 / Vector2.Distance(_pos, targetmove) * _perspeed);
             transform.position = new Vector3(_nextpos.x, _nextpos.y, transform.position.z);
             // New steps are accepted once the craft is within 0.15 of the target. Input can queue
-            // the next half step before it arrives, and only one step is queued because the lock
-            // is set again right after.
+            // the next half step before it arrives, and only one step is queued because each
+            // accepted step sets the lock.
             if (Vector2.Distance(_pos, targetmove) > 0.15f)
             {
                 PlayerStay = false;
@@ -130,6 +130,7 @@ public class PlayerMove : MonoBehaviour
         if (!hit)
         {
             targetmove.x -= 0.5f;
+            PlayerStay = false;
         }
 
     }
@@ -144,6 +145,7 @@ public class PlayerMove : MonoBehaviour
         if (!hit)
         {
             targetmove.x += 0.5f;
+            PlayerStay = false;
         }
 
     }
@@ -161,6 +163,7 @@ public class PlayerMove : MonoBehaviour
         {
 
             targetmove.y += 0.5f;
+            PlayerStay = false;
         }
 
     }
@@ -179,6 +182,7 @@ public class PlayerMove : MonoBehaviour
         {
 
             targetmove.y -= 0.5f;
+            PlayerStay = false;
         }
     }
 }

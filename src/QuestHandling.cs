@@ -10,7 +10,7 @@ public class questengine
 
     /// <summary>
     /// Returns {English, Russian} lists of the targets still needed. Entries with a count of 0 are
-    /// skipped, but the comma test still looks at later indexes, so a trailing ", " can remain.
+    /// skipped, and ", " goes only between the shown entries.
     /// </summary>
     string[] DisplayBlock(QuestPart _qpart, Registry Register)
     {
@@ -22,8 +22,8 @@ public class questengine
             {
                 theitem _regitem = Register.Try(_qpart.PartTarget_Name[a]);
                 // Every name must resolve in Register and carry a RegLang component.
-                st += _regitem.Obj.GetComponent<RegLang>().EngName + "(" + _qpart.PartTarget_count[a] + ")" + ((_qpart.PartTarget_count.Count > a+1)?", ":"");
-                st2 += _regitem.Obj.GetComponent<RegLang>().RusName + "(" + _qpart.PartTarget_count[a] + ")" + ((_qpart.PartTarget_count.Count > a + 1)?", ":"");
+                st += ((st != "")?", ":"") + _regitem.Obj.GetComponent<RegLang>().EngName + "(" + _qpart.PartTarget_count[a] + ")";
+                st2 += ((st2 != "")?", ":"") + _regitem.Obj.GetComponent<RegLang>().RusName + "(" + _qpart.PartTarget_count[a] + ")";
             }
         }
         return new string[] { st, st2 };
@@ -299,7 +299,7 @@ public class questengine
     {
         // Restores the active part's counts from PlayerPrefs, keeping the coded defaults where no
         // key exists.
-        if (ActiveElement != -1 && ActiveElement != 999 && QuestParts.Count >= ActiveElement)
+        if (ActiveElement != -1 && ActiveElement != 999 && QuestParts.Count > ActiveElement)
         {
             for (int i = 0; i < 20; i++)
             {

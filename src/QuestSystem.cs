@@ -197,9 +197,9 @@ public class QuestSystem : MonoBehaviour {
                 QMessage_State = 2;
             }
         }else if(QMessage_State == 2) { //Стоим на месте
-            // The hold timer advances only while the notice sits past the shown x. State 1 hands
+            // The hold timer advances while the notice sits at or past the shown x. State 1 hands
             // over as soon as x reaches that value.
-            if(_loccationos.x > questinfo_dis_enabled_os.y) {
+            if(_loccationos.x >= questinfo_dis_enabled_os.y) {
                 totalwaittime += Time.deltaTime;
             }
             if(totalwaittime > displaymessagetime) {

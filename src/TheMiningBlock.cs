@@ -102,7 +102,7 @@ public class TheMiningBlock : MonoBehaviour
             if (droppedprefab)
             {
                 GameObject go = Instantiate(droppedprefab,
-                transform.position - transform.localScale/2 + new Vector3(Random.Range(0f, transform.localScale.x), Random.Range(0f, transform.localScale.x), 0),
+                transform.position - transform.localScale/2 + new Vector3(Random.Range(0f, transform.localScale.x), Random.Range(0f, transform.localScale.y), 0),
                 Quaternion.identity);
                 go.name = this.gameObject.name;
                 go.GetComponent<SpriteRenderer>().sprite = GetComponent<SpriteRenderer>().sprite;

@@ -88,6 +88,9 @@ public class PlayTests : TestGame
         Assert.Equal(new Vector2(3f, -2f), move.targetmove);
         Seconds(0.5f);
         Assert.True(Vector2.Distance(new Vector2(3f, -2f), Player.transform.position) <= 0.01f);
+        // Two keys in the same frame still take one step.
+        Game.Run("hold D"); Game.Run("hold W"); Game.Frames(1); Game.Run("release W"); Game.Run("release D");
+        Assert.Equal(new Vector2(3.5f, -2f), move.targetmove);
 
         // Held on: stops in front of the dirt at (4.5, -2); camera follows on x.
         Hold("D", 1.5f);
@@ -185,7 +188,7 @@ public class PlayTests : TestGame
         Assert.Equal(2, inv.item_count[inv.item_name.IndexOf("dirt")]);
         GameObject left = Assert.Single(drops, d => d);
         Assert.True(left.GetComponent<Rigidbody2D>().simulated);
-        // The bar is refreshed when the magnet checks for room for the drop left over.
+        // The bar is refreshed as each item is added.
         Assert.Equal("Canvas/HUD/InventoryBar: [99%]", Screen("Canvas/HUD/InventoryBar"));
     }
 
@@ -196,12 +199,13 @@ public class PlayTests : TestGame
         Play();
         var force = Get<PlayerForce>();
 
-        // breakregen pauses regeneration (the counter runs double, so 3 s is about 1.5 s).
+        // breakregen pauses regeneration for 3 s.
         force.UseEnergy(50f, true);
         Seconds(1f);
-        Assert.Equal(50f, force.energy);
         Assert.Equal("Canvas/HUD/EnergyBar: [50%]", Screen("Canvas/HUD/EnergyBar"));
-        Seconds(2f);
+        Seconds(1.9f);
+        Assert.Equal(50f, force.energy);
+        Seconds(1.1f);
         Assert.InRange(force.energy, 50.5f, 52f);
         // Without breakregen the regeneration goes on.
         force.UseEnergy(10f, false);
@@ -278,6 +282,9 @@ public class PlayTests : TestGame
     [Fact]
     public void J14_Throw_RefusedWithBlockInTheWay_RecalledWhenEnergyRunsOut()
     {
+        // Rocket energy at level 100 brings the flight's cost from 2 to 1 a second; the working
+        // drill takes 1 more.
+        PlayerPrefs.SetInt("Upgrade_Rocket energy_level", 100);
         Play();
         var force = Get<PlayerForce>();
         Hold("D", 1.5f);
@@ -288,7 +295,10 @@ public class PlayTests : TestGame
         Hold("A", 0.3f);
         Game.Run("press Throw");
         Assert.False(Drill.welded);
-        force.energy = 2f;
+        Assert.InRange(force.energy, 89.9f, 90f);
+        Seconds(1f);
+        Assert.InRange(force.energy, 87.9f, 88.1f);
+        force.energy = 1f;
         Seconds(0.1f);
         Assert.False(Drill.DrillRocket.activeSelf);
         Assert.True(Drill.canpickup);

@@ -220,7 +220,7 @@ public class ProgressTests : TestGame
         Play();
         PlayerForce force = Get<PlayerForce>();
         Assert.Equal(1.1f, force.genregenbuff, 3);
-        Seconds(2);
+        Seconds(3.1f);
         Assert.True(Get<TransferSystem>().InTransfer);
         float e = force.energy;
         Seconds(1);
