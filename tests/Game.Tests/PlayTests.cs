@@ -34,7 +34,7 @@ public class PlayTests : TestGame
     string Screen(string path) => Game.Screen().Split('\n').First(l => l.StartsWith(path + ":")).Trim();
 
     [Fact]
-    public void J9_LevelGeneration_FrameGridCrystalStartAreaAndSpawn()
+    public void LevelGeneration_FrameGridCrystalStartAreaAndSpawn()
     {
         Play();
         Assert.Equal(3 * 15, Named("TopLine").Length);
@@ -66,7 +66,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J9_ResearchedCompletedLevel_FullMultipliersAndNoCrystalParts()
+    public void ResearchedCompletedLevel_FullMultipliersAndNoCrystalParts()
     {
         PlayerPrefs.SetInt("GW_Level_0_IsRes", 1);
         PlayerPrefs.SetInt("GW_Level_0_IsComp", 1);
@@ -77,7 +77,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J10_Flying_HalfCellSteps_BlockedByBlocks_DrillFacesWay_CameraInBounds()
+    public void Flying_HalfCellSteps_BlockedByBlocks_DrillFacesWay_CameraInBounds()
     {
         Play();
         var move = Get<PlayerMove>();
@@ -125,7 +125,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J11_Drilling_BreaksBlockIntoDrop_DrainsEnergy()
+    public void Drilling_BreaksBlockIntoDrop_DrainsEnergy()
     {
         Play();
         Hold("D", 1.5f);
@@ -143,7 +143,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J11_Drill_NoDamageAboveItsTier_StopsAtOneSecondOfEnergy()
+    public void Drill_NoDamageAboveItsTier_StopsAtOneSecondOfEnergy()
     {
         Play();
         var stone = Object.Instantiate((GameObject)Resources.Load("Blocks/stone"), new Vector3(4f, -2f, 0f), Quaternion.identity);
@@ -167,7 +167,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J12_Magnet_PullsDropIntoInventory_ShowsBarAndOrbs_RefusesWhenFull()
+    public void Magnet_PullsDropIntoInventory_ShowsBarAndOrbs_RefusesWhenFull()
     {
         Play();
         var inv = Get<Inventory>();
@@ -193,7 +193,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J13_Energy_RegenPause_ReserveCharge_OutputBonus_Bars()
+    public void Energy_RegenPause_ReserveCharge_OutputBonus_Bars()
     {
         PlayerPrefs.SetFloat("Player_extraenergycounter", 120f);
         Play();
@@ -243,7 +243,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J14_RocketDrill_ThrownMinesRecalledAndPickedUp()
+    public void RocketDrill_ThrownMinesRecalledAndPickedUp()
     {
         Play();
         var force = Get<PlayerForce>();
@@ -280,7 +280,7 @@ public class PlayTests : TestGame
     }
 
     [Fact]
-    public void J14_Throw_RefusedWithBlockInTheWay_RecalledWhenEnergyRunsOut()
+    public void Throw_RefusedWithBlockInTheWay_RecalledWhenEnergyRunsOut()
     {
         // Rocket energy at level 100 brings the flight's cost from 2 to 1 a second; the working
         // drill takes 1 more.

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Crystal parts, the world map, quests, the quantum generator, the upgrade shop and the black
-/// hole (J15-J20), played through the example host.
+/// hole, played through the example host.
 /// </summary>
 public class ProgressTests : TestGame
 {
