@@ -70,7 +70,7 @@ public class GlobalWorld : MonoBehaviour
     {
         // Ten levels; z is the zero-based level index and i is the one-based number used in the
         // chance formulas.
-        List<TheLevel> Level = new List<TheLevel>();
+        List<TheLevel> Levels = new List<TheLevel>();
         for (int z=0; z<10; z++)
         {
             List<string> name = new List<string>();
@@ -127,17 +127,17 @@ public class GlobalWorld : MonoBehaviour
             showinfo.Add(false);
             totalhpmult.Add(1f);
             //Создаем локацию
-            Level.Add(GenerateLayerLevel(z > 5 ? 2 : 1, name, chance, totalhpmult, showinfo, 1f+z*0.11f, 1f+z*0.25f));
+            Levels.Add(GenerateLayerLevel(z > 5 ? 2 : 1, name, chance, totalhpmult, showinfo, 1f+z*0.11f, 1f+z*0.25f));
             totallevelscounter ++;
         }
         // Jumps the counter so the second location's ids start at 100 no matter how many levels
         // the first one has.
         totallevelscounter = 100;
-        Locations.Add(new Location(Level));
+        Locations.Add(new Location(Levels));
     }
     void InitDoubleLoc()//локация 2
     {
-        List<TheLevel> Level = new List<TheLevel>();
+        List<TheLevel> Levels = new List<TheLevel>();
         for (int d=0; d<10; d++)
         {
             List<string> name = new List<string>();
@@ -191,10 +191,10 @@ public class GlobalWorld : MonoBehaviour
             showinfo.Add(false);
             totalhpmult.Add(1f);
             //Создаем локацию
-            Level.Add(GenerateLayerLevel(d > 5 ? 4 : 3, name, chance, totalhpmult, showinfo, 1f + d*0.15f, 1f+d*0.35f));
+            Levels.Add(GenerateLayerLevel(d > 5 ? 4 : 3, name, chance, totalhpmult, showinfo, 1f + d*0.15f, 1f+d*0.35f));
             totallevelscounter ++;
         }
-        Locations.Add(new Location(Level));
+        Locations.Add(new Location(Levels));
     }
 
     void GOClear()//очищение объектов

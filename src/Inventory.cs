@@ -93,7 +93,7 @@ public class Inventory : MonoBehaviour
         {
             return;
         }
-        bool alreadyAdd = true;
+        bool notFound = true;
         // The quest event fires before the item is stored.
         GetComponent<QuestSystem>().PickupBlockEvent(itemname);
         for (int i = 0; i < item_name.Count; i++)//ищем 
@@ -101,10 +101,10 @@ public class Inventory : MonoBehaviour
             if (item_name[i] ==  itemname)
             {
                 item_count[i] += count;
-                alreadyAdd = false;
+                notFound = false;
             }
         }
-        if (alreadyAdd)//если не нашли
+        if (notFound)//если не нашли
         {
             item_name.Add(itemname);
             item_count.Add(count);

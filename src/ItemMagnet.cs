@@ -47,9 +47,9 @@ public class ItemMagnet : MonoBehaviour
 		yield return new WaitForSeconds(0.1f);
 		
 		GameObject[] droppedlist = GameObject.FindGameObjectsWithTag("droppedObj");
-		List <GameObject> so = droppedlist.OrderBy(x =>  Vector2.Distance(transform.position, x.transform.position)).ToList();;
+		List <GameObject> sorted = droppedlist.OrderBy(x =>  Vector2.Distance(transform.position, x.transform.position)).ToList();
 		//меняем порядок в порядке возрастания расстояния dropped объектов от игрока
-		for (int i=0; i < so.Count; i++)
+		for (int i=0; i < sorted.Count; i++)
 		{
 			//говорим объекту, чтобы он не подчинялся физике, т е не выкидывался вдалеке из магнита, пока в него вставляется дроп
 			//корутина будет постоянно запускаться для того, чтобы отслеживать значение Vector3.Distance
@@ -66,18 +66,18 @@ public class ItemMagnet : MonoBehaviour
 				canadd = true;
 			}
 
-			if (Vector3.Distance(transform.position, so[i].transform.position) > totalrange || i >= totalmaxtargets || !canadd)
+			if (Vector3.Distance(transform.position, sorted[i].transform.position) > totalrange || i >= totalmaxtargets || !canadd)
 			{
-				if (!so[i].GetComponent<Rigidbody2D>().simulated)
+				if (!sorted[i].GetComponent<Rigidbody2D>().simulated)
 				{
 					// Rejected drops get their physics back so they are no longer held in the air.
-					so[i].GetComponent<Rigidbody2D>().simulated = true;
+					sorted[i].GetComponent<Rigidbody2D>().simulated = true;
 				}
-				so[i] = null;
+				sorted[i] = null;
 			}
 		}
 
-		MagnetsTarget = so;//только те обьекты которые в радиусе и удовлетворяют условиям
+		MagnetsTarget = sorted;//только те обьекты которые в радиусе и удовлетворяют условиям
 		// Starts itself again, so the scan repeats every 0.1 seconds for the life of the object.
 		StartCoroutine(ScanTheMagnetTargets());
 	}

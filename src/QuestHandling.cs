@@ -67,7 +67,7 @@ public class questengine
             {
                 // Block parts (types 0 and 3) are done when every count is ≤ 0. Level parts (types
                 // 1 and 2) are done only when every count is exactly 1.
-                bool _sovpad = true;
+                bool _done = true;
 
                 if (ThisQuest.QuestParts[ThisQuest.ActiveElement].type == 0 || ThisQuest.QuestParts[ThisQuest.ActiveElement].type == 3)
                 {
@@ -75,7 +75,7 @@ public class questengine
                     {
                         if (_pc > 0)
                         {
-                            _sovpad = false;
+                            _done = false;
                         }
                     }
                 }
@@ -87,12 +87,12 @@ public class questengine
                     {
                         if (_ca != 1)
                         {
-                            _sovpad = false;
+                            _done = false;
                         }
                     }
                 }
 
-                if (_sovpad)
+                if (_done)
                 {
                     // The saved per-part counters are cleared before advancing, so the next part's
                     // defaults are not overwritten by stale data.
@@ -341,9 +341,9 @@ public class questengine
         return _stdescr;
     }
 
-    public void GetSuperReward(int iser)
+    public void GetSuperReward(int _id)
     {
-        switch (iser)
+        switch (_id)
         {
         }
     }

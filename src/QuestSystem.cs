@@ -182,16 +182,16 @@ public class QuestSystem : MonoBehaviour {
     /// for displaymessagetime seconds. Movement is 550 units per second, frame-rate independent.
     /// </summary>
     void Update() {
-        Vector2 _loccationos = UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition;
+        Vector2 _pos = UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition;
         if(QMessage_State == 0) { //Не активно
-            if(_loccationos.x > questinfo_dis_enabled_os.x) {
-                UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition = _loccationos - new Vector2(550f*Time.deltaTime, 0);
+            if(_pos.x > questinfo_dis_enabled_os.x) {
+                UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition = _pos - new Vector2(550f*Time.deltaTime, 0);
             }else {
                 canadd_message = true;
             }
         }else if(QMessage_State == 1) {//На вход
-            if(_loccationos.x < questinfo_dis_enabled_os.y) {
-                UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition = _loccationos + new Vector2(550f*Time.deltaTime, 0);
+            if(_pos.x < questinfo_dis_enabled_os.y) {
+                UIQuestMessageObject.GetComponent<RectTransform>().anchoredPosition = _pos + new Vector2(550f*Time.deltaTime, 0);
                 canadd_message = false;
             }else {
                 QMessage_State = 2;
@@ -199,7 +199,7 @@ public class QuestSystem : MonoBehaviour {
         }else if(QMessage_State == 2) { //Стоим на месте
             // The hold timer advances while the notice sits at or past the shown x. State 1 hands
             // over as soon as x reaches that value.
-            if(_loccationos.x >= questinfo_dis_enabled_os.y) {
+            if(_pos.x >= questinfo_dis_enabled_os.y) {
                 totalwaittime += Time.deltaTime;
             }
             if(totalwaittime > displaymessagetime) {

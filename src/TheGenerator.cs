@@ -197,17 +197,17 @@ public class TheGenerator : MonoBehaviour
             float rnd = Random.Range(0.01f, 100); // Рандомизация
             float chance = i.chance;
 
-            // procccc is the cell's depth as a percent of endblocks, e.g. cell 165 of 330 gives
+            // depth is the cell index as a percent of endblocks, e.g. cell 165 of 330 gives
             // 50.
-            float procccc = _number * 100 / endblocks;
+            float depth = _number * 100 / endblocks;
 
-            if (procccc > i.MinMaxBonusChances.x && procccc < i.MinMaxBonusChances.y) {
+            if (depth > i.MinMaxBonusChances.x && depth < i.MinMaxBonusChances.y) {
                 chance += i.bonusratemult;
             }
 
             // Если шанс ниже 3 то постепенно шанс повышается в местах от низа к верху него
-            if (i.chance < 3f && procccc < 20f) {
-                chance = i.chance / (40f - procccc);
+            if (i.chance < 3f && depth < 20f) {
+                chance = i.chance / (40f - depth);
             }
 
             if (rnd <= chance) // Найден!!

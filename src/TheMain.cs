@@ -48,7 +48,7 @@ public class TheMain : MonoBehaviour
 
         StartCoroutine(setthemusic());
 
-        StartCoroutine(maybeadd());
+        StartCoroutine(maybeshowad());
     }
 
     /// <summary>
@@ -243,13 +243,13 @@ public class TheMain : MonoBehaviour
     /// First ad attempt comes 360 to 699 seconds after start, and each later one the same spread
     /// after the last; skipped when NO_ADS is set or no video is ready.
     /// </summary>
-    IEnumerator maybeadd()
+    IEnumerator maybeshowad()
     {
         yield return new WaitForSeconds(300+Random.Range(60,400));
         if(PlayerPrefs.GetInt("NO_ADS",0)==0 && UnityEngine.Advertisements.Advertisement.IsReady("video"))
         {
             UnityEngine.Advertisements.Advertisement.Show("video");
         }
-        StartCoroutine(maybeadd());
+        StartCoroutine(maybeshowad());
     }
 }

@@ -28,37 +28,37 @@ public class TheMiningBlock : MonoBehaviour
     private void Start()
     {
         if (this.gameObject.name == "glowcrystal") {
-            Color colorr = new Color(1f, 1f, 1f);
+            Color color = new Color(1f, 1f, 1f);
 
             // Range(0, 7) gives 0 to 6, so every roll hits a case and default never runs.
             switch (Random.Range(0, 7)) {
                 case 0:
-                colorr = new Color(0.9f,0.9f,0.4f);
+                color = new Color(0.9f,0.9f,0.4f);
                     break;
                 case 1:
-                    colorr = new Color(0.75f, 0.85f, 0.45f);
+                    color = new Color(0.75f, 0.85f, 0.45f);
                     break;
                 case 2:
-                    colorr = new Color(0.87f, 0.58f, 0.45f);
+                    color = new Color(0.87f, 0.58f, 0.45f);
                     break;
                 case 3:
-                    colorr = new Color(0.45f, 0.8f, 0.9f);
+                    color = new Color(0.45f, 0.8f, 0.9f);
                     break;
                 case 4:
-                    colorr = new Color(0.48f, 0.34f, 0.82f);
+                    color = new Color(0.48f, 0.34f, 0.82f);
                     break;
                 case 5:
-                    colorr = new Color(0.5f, 0.0f, 0.0f);
+                    color = new Color(0.5f, 0.0f, 0.0f);
                     break;
                 case 6:
-                    colorr = new Color(0f, 0.5f, 0.0f);
+                    color = new Color(0f, 0.5f, 0.0f);
                     break;
 
                 default:
-                    colorr = new Color(1f,1f,1f);
+                    color = new Color(1f,1f,1f);
                     break;
             }
-            this.gameObject.transform.GetChild(0).gameObject.GetComponent<Light>().color = colorr;
+            this.gameObject.transform.GetChild(0).gameObject.GetComponent<Light>().color = color;
         }
     }
 

@@ -78,15 +78,15 @@ public class WorkingGenerator : MonoBehaviour
     }
 
     public void AddBio(string _item) {
-        theitem fromwhereget = Player.GetComponent<Registry>().Try(_item);
+        theitem item = Player.GetComponent<Registry>().Try(_item);
 
-        if (fromwhereget == null)
+        if (item == null)
         {
             // Items not in the registry give a flat 20 biomass.
             biomass += 20f;
         }
         else {
-            biomass += fromwhereget.bio;
+            biomass += item.bio;
         }
     }
 
