@@ -47,8 +47,8 @@ public class GlobalWorld : MonoBehaviour
         { 
             // Width and height are scaled by the same factor; e.g. 40 blocks at miningareamult
             // 1.22 become (int)48.8 = 48.
-            GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningWidthBlocks = (int)(GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningWidthBlocks * SearchById(Level).miningareamult);
-            GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningHeightBlocks = (int)(GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningHeightBlocks * SearchById(Level).miningareamult);
+            GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningWidthBlocks = (int)(GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningWidthBlocks * t.miningareamult);
+            GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningHeightBlocks = (int)(GetComponent<Registry>().Gen.GetComponent<TheGenerator>().MiningHeightBlocks * t.miningareamult);
         }
 
         // ItemList is changed in place by ProccessGenerateLevelChances, so it is only valid for
@@ -60,10 +60,9 @@ public class GlobalWorld : MonoBehaviour
     {
         // Saved flags are keyed by the level id, so ids must stay stable between builds or saved
         // progress moves to other levels.
-        bool r = PlayerPrefs.GetInt("GW_Level_"+totallevelscounter+"_IsRes", 0) == 1 ? true : false;
-        bool c = PlayerPrefs.GetInt("GW_Level_"+totallevelscounter+"_IsComp", 0) == 1 ? true : false;
-        TheLevel t = new TheLevel(totallevelscounter, r, c, _mp, _s, _i, _hpmult,_b, _minezonemult, totalhp);
-        return t;
+        bool r = PlayerPrefs.GetInt("GW_Level_"+totallevelscounter+"_IsRes", 0) == 1;
+        bool c = PlayerPrefs.GetInt("GW_Level_"+totallevelscounter+"_IsComp", 0) == 1;
+        return new TheLevel(totallevelscounter, r, c, _mp, _s, _i, _hpmult,_b, _minezonemult, totalhp);
     }
 
     void InitFirstLoc()//локация 1
@@ -285,7 +284,7 @@ public class GlobalWorld : MonoBehaviour
                     {
                         // A level is listed only when it is the first or the one before it is
                         // completed, so levels unlock in order.
-                        if ((i == 0 || Locations[k].Levels[i - 1].iscompleted))
+                        if (i == 0 || Locations[k].Levels[i - 1].iscompleted)
                         {
                             level++;
                             SpawnedPrefabs.Add(SpawnUIObjectWithStyle(i + 1, Locations[k].Levels[i],
@@ -315,7 +314,7 @@ public class GlobalWorld : MonoBehaviour
         UIBgContent.GetComponent<RectTransform>().offsetMax = new Vector2(UIBgContent.GetComponent<RectTransform>().offsetMax.x,0f);
 
         // Content height grows with the longest visible column, with 200 as the smallest value.
-        UIBgContent.GetComponent<RectTransform>().offsetMin = new Vector2(UIBgContent.GetComponent<RectTransform>().offsetMin.x, -Mathf.Max(200,500 + (UILevelPrefab.GetComponent<RectTransform>().sizeDelta.y+-LevelAfterOffset.y) * maxsize));//высота
+        UIBgContent.GetComponent<RectTransform>().offsetMin = new Vector2(UIBgContent.GetComponent<RectTransform>().offsetMin.x, -Mathf.Max(200,500 + (UILevelPrefab.GetComponent<RectTransform>().sizeDelta.y-LevelAfterOffset.y) * maxsize));//высота
     }
 
     List<theitem> ProccessGenerateLevelChances(List<theitem> items)//возвращает список предметов с измененным шансом
@@ -410,7 +409,6 @@ public class GlobalWorld : MonoBehaviour
     }
     TheLevel SearchById(int _id)
     {
-        TheLevel final = null;
         foreach (Location i in Locations)
         {
             foreach(TheLevel j in i.Levels)
@@ -421,7 +419,7 @@ public class GlobalWorld : MonoBehaviour
                 }
             }
         }
-        return final;
+        return null;
     }
     //Уровень пройден??
     public bool IsCompleatedLevel()
@@ -429,7 +427,7 @@ public class GlobalWorld : MonoBehaviour
         var t = SearchById(Level);
         if (t != null)
         {
-            return t.iscompleted ? true : false;
+            return t.iscompleted;
         }
         return false;
     }
@@ -439,7 +437,7 @@ public class GlobalWorld : MonoBehaviour
         var t = SearchById(Level);
         if (t != null)
         {
-            return t.isresearched ? true : false;
+            return t.isresearched;
         }
         return false;
     }

@@ -71,7 +71,7 @@ public class Inventory : MonoBehaviour
 
         if (Inventory_status_FilledImage)//update inventory filled gui element
         {
-            Inventory_status_FilledImage.GetComponent<Image>().fillAmount = (float)last_calc_count / (float)total_Inventory_size;
+            Inventory_status_FilledImage.GetComponent<Image>().fillAmount = (float)last_calc_count / total_Inventory_size;
         }
 
         return c;

@@ -123,7 +123,7 @@ public class PlayerForce : MonoBehaviour
         // Regen starts once this timer reaches backtoregencounter; it counts in the other branch.
         if (regencounter >= backtoregencounter)
         {
-            float res = (energyregenrate + regenbuff);
+            float res = energyregenrate + regenbuff;
             if (GetComponent<TransferSystem>().InTransfer){res+=genregenbuff;
                 if(GetComponent<TransferSystem>().TransferObj && GetComponent<TransferSystem>().TransferObj.name == "The Black Hole!")
                 {

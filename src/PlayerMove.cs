@@ -90,7 +90,7 @@ public class PlayerMove : MonoBehaviour
             // The lerp factor divides by the remaining distance. This gives a roughly constant
             // speed of _perspeed units per second instead of an exponential slowdown. For example,
             // at a distance of 0.5 and speed 2, it covers 0.033 units in a 1/60 s frame.
-            _nextpos = Vector2.Lerp(_pos, targetmove, Time.deltaTime * 1 / Vector2.Distance(_pos, targetmove) * _perspeed);
+            _nextpos = Vector2.Lerp(_pos, targetmove, Time.deltaTime / Vector2.Distance(_pos, targetmove) * _perspeed);
             transform.position = new Vector3(_nextpos.x, _nextpos.y, transform.position.z);
             // New steps are accepted once the craft is within 0.15 of the target. Input can queue
             // the next half step before it arrives, and only one step is queued because each
@@ -123,7 +123,6 @@ public class PlayerMove : MonoBehaviour
         // The drill turns to face the pressed direction even when a wall blocks the step.
         MyDrill.GetComponent<DrillMover>().ChangePos(new Vector3(-1, 0, 0), 270);
         RaycastHit2D hit;
-        Vector2 _pos = new Vector2(transform.position.x, transform.position.y);
         // The wall check runs from the target cell, not from the current position, so walls are
         // tested along the path that will actually be taken.
         hit = Physics2D.Linecast(targetmove, targetmove + new Vector2(-0.5f, 0), BlockLayer);
@@ -140,7 +139,6 @@ public class PlayerMove : MonoBehaviour
             return;
         MyDrill.GetComponent<DrillMover>().ChangePos(new Vector3(1, 0, 0), 90);
         RaycastHit2D hit;
-        Vector2 _pos = new Vector2(transform.position.x, transform.position.y);
         hit = Physics2D.Linecast(targetmove, targetmove + new Vector2(0.5f, 0), BlockLayer);
         if (!hit)
         {
@@ -156,8 +154,6 @@ public class PlayerMove : MonoBehaviour
 
         MyDrill.GetComponent<DrillMover>().ChangePos(new Vector3(0, 1, 0), 180);
         RaycastHit2D hit;
-
-        Vector2 _pos = new Vector2(transform.position.x, transform.position.y);
         hit = Physics2D.Linecast(targetmove, targetmove + new Vector2(0, 0.5f), BlockLayer);
         if (!hit)
         {
@@ -175,8 +171,6 @@ public class PlayerMove : MonoBehaviour
 
         MyDrill.GetComponent<DrillMover>().ChangePos(new Vector3(0, -1, 0), 0);
         RaycastHit2D hit;
-
-        Vector2 _pos = new Vector2(transform.position.x, transform.position.y);
         hit = Physics2D.Linecast(targetmove, targetmove + new Vector2(0, -0.5f), BlockLayer);
         if (!hit)
         {

@@ -44,7 +44,6 @@ public class questengine
     }
     public string[] GetPartTypeInfo(QuestPart _qpart, Registry Register)
     {
-        string[] res = new string[]{"",""};
         if(_qpart.type == 0 || _qpart.type == 3)
         {
             return DisplayBlock(_qpart, Register);
@@ -59,7 +58,6 @@ public class questengine
 
     public void UpdateQuestParts(List<Quest> Quests, Inventory PlayerInv)
     {
-        int _forcounter=0;
         List<Quest> ActiQuests = GetActiveQuests(Quests);
         if (ActiQuests.Count > 0)
         {
@@ -117,8 +115,6 @@ public class questengine
                     PlayerPrefs.SetInt("QuestSystem_" + ThisQuest.UniqQuestName + "_Status", ThisQuest.ActiveElement);
                 }
 
-
-                _forcounter++;
             }
         }
     }
@@ -321,7 +317,7 @@ public class questengine
         // building the next quest.
         List<QuestPart> _splitedQpart = new List<QuestPart>(_QPart);
         _QPart.Clear();
-        return new Quest(_savedata, reqquest, _QuestSerialName, _QuestName, new List<QuestPart>(_splitedQpart), reward, donreward,superrewardid);
+        return new Quest(_savedata, reqquest, _QuestSerialName, _QuestName, _splitedQpart, reward, donreward,superrewardid);
     }
     public string[] GetQuestLangNames(string eng,string rus)
     {

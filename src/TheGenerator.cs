@@ -256,10 +256,10 @@ public class TheGenerator : MonoBehaviour
         {
             for (int i = 0; i < size.x; i++)
             {
-                TheMatrix[(int)i].ToGeneratorBlocked = true;
+                TheMatrix[i].ToGeneratorBlocked = true;
                 for (int j = 0; j < size.y; j++)
                 {
-                    TheMatrix[(((int)MiningWidthBlocks + 1) * j) + (int)i].ToGeneratorBlocked = true;
+                    TheMatrix[(((int)MiningWidthBlocks + 1) * j) + i].ToGeneratorBlocked = true;
                 }
             }
         }
@@ -367,7 +367,7 @@ public class TheGenerator : MonoBehaviour
         // Cell 0 sits CannotMinesizeBlocks block widths right of and BedrockTOPSize block heights
         // below StartOffset, just inside the frame.
         Vector2 rtn = new Vector2(CannotMinesizeBlocks * BlockSize.x, -(BedrockTOPSize * BlockSize.y));
-        rtn += new Vector2(StartOffset.x, StartOffset.y);
+        rtn += StartOffset;
 
         rtn += TheMatrix[_number].pos;
 

@@ -109,14 +109,14 @@ public class TheMain : MonoBehaviour
         }
         else
         MusicObj.GetComponent<AudioSource>().UnPause();
-        BlackScreen.SetActive(inmenu?true:false);
+        BlackScreen.SetActive(inmenu);
         if(!inmenu)
         inoptions=false;
 
         if(Options)
-        Options.SetActive(inoptions?true:false);
+        Options.SetActive(inoptions);
         if(PauseMenu)
-        PauseMenu.SetActive(inmenu?true:false);
+        PauseMenu.SetActive(inmenu);
         Time.timeScale=inmenu?0:1;
     }
 

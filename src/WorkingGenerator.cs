@@ -52,15 +52,9 @@ public class WorkingGenerator : MonoBehaviour
     }
 
     private void setcolor() {
-        Color c_startcolor = new Color(1f, 1f, 1f, 1f);
-        Color ttt = new Color(0.0f, 0.0f, 0.0f, 0.2f);
-
-        float wb = waitingbiomass;
-        float mp = moneyprice;
-
         // res shows progress toward one orb against the unbuffed price, so with a buff the sprite
         // is not fully bright when the payout happens.
-        float res = wb / mp;
+        float res = waitingbiomass / moneyprice;
 
         tochanceuses -= 1;
 
