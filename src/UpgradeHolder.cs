@@ -31,12 +31,12 @@ public class Upgrade
     public int cur_level = 0;
     public int max_levels = 1;
     public int orbs_price;
-    public float price_multiplayer;
+    public float price_multiplier;
     public int cat = 0;
 
     public int donateorbs_startprice;
     public int donateorbs_price;
-    public float donateorbs_multiplayer;
+    public float donateorbs_multiplier;
 
     public int req_minlvl = 0;
     public string req_name = string.Empty;
@@ -49,18 +49,18 @@ public class Upgrade
     /// The constructor's argument order differs from the field order: _donateorbs is the current
     /// gem price and _startdonatepay is the start price. A null _bfs leaves Buffs null.
     /// </summary>
-    public Upgrade(string[] _name, string[] _info, int _level, int _maxlevels, int _orbs, int _donateorbs, float _pricemult, int _cat, int _startdonatepay, float _donatemultiplayer, List<TheBuff> _bfs = null, bool _drawinshop = true,  string _reqn = "", int _reqlvl = 0)
+    public Upgrade(string[] _name, string[] _info, int _level, int _maxlevels, int _orbs, int _donateorbs, float _pricemult, int _cat, int _startdonatepay, float _donatemultiplier, List<TheBuff> _bfs = null, bool _drawinshop = true,  string _reqn = "", int _reqlvl = 0)
     {
         name = _name;
         info = _info;
         cur_level = _level;
         max_levels = _maxlevels;
         orbs_price = _orbs;
-        price_multiplayer = _pricemult;
+        price_multiplier = _pricemult;
         cat = _cat;
         donateorbs_startprice = _startdonatepay;
         donateorbs_price = _donateorbs;
-        donateorbs_multiplayer = _donatemultiplayer;
+        donateorbs_multiplier = _donatemultiplier;
         req_name = _reqn;
         Buffs = _bfs;
         req_minlvl = _reqlvl;

@@ -154,7 +154,7 @@ public class UpgradeSystem : MonoBehaviour
             return u.orbs_price;
         }
         
-        return (int) (u.orbs_price * Mathf.Max(1,u.price_multiplayer * u.cur_level));
+        return (int) (u.orbs_price * Mathf.Max(1,u.price_multiplier * u.cur_level));
     }
     
     /// <summary>
@@ -173,7 +173,7 @@ public class UpgradeSystem : MonoBehaviour
         }
         
         // A start level of -1, the default, means the donate price applies from level 0.
-        return (int) ((u.cur_level >= u.donateorbs_startprice) ? u.donateorbs_price * Mathf.Max(1,u.donateorbs_multiplayer * u.cur_level) : 0);
+        return (int) ((u.cur_level >= u.donateorbs_startprice) ? u.donateorbs_price * Mathf.Max(1,u.donateorbs_multiplier * u.cur_level) : 0);
     }
 
     /// <summary>
