@@ -83,7 +83,7 @@ public class DrillMover : MonoBehaviour
         // gives 0.6 per second.
         totalenergypersec=Mathf.Max(0.02f,EnergyPerSec-Player.GetComponent<UpgradeSystem>().GetTotalBuff("drillenergy")/15f);
         // Any drillnoenergydmg buff turns dmgregen false, which is passed to UseEnergy.
-        dmgregen=Player.GetComponent<UpgradeSystem>().GetTotalBuff("drillnoenergydmg")>0?false:true;
+        dmgregen=Player.GetComponent<UpgradeSystem>().GetTotalBuff("drillnoenergydmg")<=0;
     }
     public void UseDrill(bool _status)
     {
